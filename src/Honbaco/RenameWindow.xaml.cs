@@ -1,0 +1,60 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+
+namespace Honbaco {
+    public partial class RenameWindow : Window {
+        public int nSel;
+        public UserControl1 uc1;
+        public string title;
+        public RenameWindow() {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Fails unless uc1 and nSel were set before the window is shown.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e) {
+            var data = uc1.dirDataCol[nSel];
+            textBox.Text = data.title;
+            textBox.Focus();
+        }
+
+        /// <summary>
+        /// Rejects an empty title, or a title already used by another entry in the list.
+        /// </summary>
+        private void Button_Click(object sender, RoutedEventArgs e) {
+            string t = textBox.Text;
+            if (t == "") {
+                MessageBox.Show("データを入力してください", "Rename", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
+            for (int i = 0; i < uc1.dirDataCol.Count; i++) {
+                var data1 = uc1.dirDataCol[i];
+                if (i != nSel && data1.title == t) {
+                    MessageBox.Show("登録済みデータです", "Rename", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+            }
+            // Renames the image list file to match the new title and writes the changed entry back
+            // into the collection. Any failure is swallowed, but DialogResult is still set to
+            // true.
+            try {
+                var data = uc1.dirDataCol[nSel];
+                data.title = t;
+                string oldname1 = data.imageListName;
+                string newname1 = uc1.getImageFileName(t);
+                File.Move(oldname1, newname1);
+                data.imageListName = newname1;
+                uc1.dirDataCol[nSel] = data;
+                this.title = t;
+            }catch {
+
+            }
+            DialogResult = true;
+        }
+    }
+}
