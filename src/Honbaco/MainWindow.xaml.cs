@@ -240,7 +240,7 @@ namespace Honbaco
 				}
 			}
 			// 選択フォルダを保存する
-			Properties.Settings.Default.pdfFile = fd.FileNames[0];
+			Properties.Settings.Default.ZipFile = fd.FileNames[0];
 			Properties.Settings.Default.Save();
 			fd.Dispose();
 		}

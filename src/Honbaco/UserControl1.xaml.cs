@@ -154,7 +154,7 @@ namespace Honbaco
                     double.TryParse(properties[2], out y);
                 if (properties.Length >= 4)
                 {
-                    // Fields 4 to 7 are flags: any value other than "0" counts as 1.
+                    // Fields 4, 5 and 7 are flags: any value other than "0" counts as 1.
                     loop = 0;
                     if (properties[3] != "0") loop = 1;
                 }
@@ -165,8 +165,8 @@ namespace Honbaco
                 }
                 if (properties.Length >= 6)
                 {
-                    bgColor = 0;
-                    if (properties[5] != "0") bgColor = 1;
+                    // bgColor is BookSetting's colour index: 0 black, 1 white, 2 grey.
+                    int.TryParse(properties[5], out bgColor);
                 }
                 if (properties.Length >= 7)
                 {
@@ -386,7 +386,7 @@ namespace Honbaco
         {
             listItem xx = x as listItem;
             listItem yy = y as listItem;
-            return UserControl1.DirCmp.StrCmpLogicalW(xx.title, yy.title);
+            return Honbaco.DirCmp.StrCmpLogicalW(xx.title, yy.title);
         }
         #endregion
 
@@ -499,7 +499,7 @@ namespace Honbaco
                 return;
             }
             // Natural ordering keeps "p2" ahead of "p10" in page order.
-            imgAllList.Sort(UserControl1.DirCmp.StrCmpLogicalW);
+            imgAllList.Sort(Honbaco.DirCmp.StrCmpLogicalW);
             // For a rebuild, the caller saves the list itself; no new record is added.
             if (type == 1)
             {
@@ -934,7 +934,12 @@ namespace Honbaco
             }
             pageSelect.currentImage = data.currentImage;
             pageSelect.baseFolder = data.fullPath;
-            pageSelect.ShowDialog();
+            // 選択したページから次回開く
+            if (pageSelect.ShowDialog() == true)
+            {
+                data.currentImage = pageSelect.currentImage;
+                SaveDataFile(tabNo);
+            }
 
 
         }
