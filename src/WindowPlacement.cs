@@ -115,8 +115,8 @@ internal static class WindowPlacement {
         }
     }
     /// <summary>
-    /// An empty or blank string leaves the window where it is. The window handle must already exist
-    /// when this runs.
+    /// An empty, blank or damaged string leaves the window where it is. The window handle must
+    /// already exist when this runs.
     /// </summary>
     public static void SetWindowPosition(string str, Window wnd) {
         if (string.IsNullOrWhiteSpace(str)) {
@@ -143,7 +143,8 @@ internal static class WindowPlacement {
                     break;
                 }
             }
-        } catch (SerializationException) { }
+        } catch (SerializationException) {
+        } catch (FormatException) { }
     }
 
     public static string GetWindowPosition(Window wnd) {

@@ -31,15 +31,22 @@ namespace Honbaco {
             SampleAsync();
         }
         /// <summary>
-        /// The directory walk runs off the UI thread. With no images found, the dialog returns
-        /// false, and it returns true only when the scan was not cancelled.
+        /// The directory walk runs off the UI thread. With a folder that cannot be read or no images
+        /// found, the dialog returns false, and it returns true only when the scan was not
+        /// cancelled.
         /// </summary>
         public async void SampleAsync() {
 
             this.textBlock.Text = "実行中";
-            await System.Threading.Tasks.Task.Run(() => {
-                getData(this.topDir);
-            });
+            try {
+                await System.Threading.Tasks.Task.Run(() => {
+                    getData(this.topDir);
+                });
+            } catch (Exception e1) {
+                MessageBox.Show("フォルダエラー" + e1.Message, "追加", MessageBoxButton.OK, MessageBoxImage.Error);
+                DialogResult = false;
+                return;
+            }
             this.textBlock.Text = "完了";
             if (imgAllList.Count == 0) {
                 MessageBox.Show("画像ファイルが見つかりません", "追加", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -77,7 +84,7 @@ namespace Honbaco {
                     if (can != 0) { return; }
                     if (Path.GetExtension(fileList1[i]).Equals(".pdf", StringComparison.OrdinalIgnoreCase)) {
                         // The thread blocks until getPdfDataAsync releases, so the pages are added
-                        // in order. If that method throws or returns early, this wait never ends.
+                        // in order. It releases on every path, also on an error or a cancel.
                         semaphore = new Semaphore(0, 1);
                         getPdfDataAsync(fileList1[i]);
                         semaphore.WaitOne();
@@ -132,15 +139,15 @@ namespace Honbaco {
                 Encoding enc = System.Text.Encoding.Default;
                 option.ArchiveEncoding = new SharpCompress.Common.ArchiveEncoding();
                 option.ArchiveEncoding.CustomDecoder = (data, x, y) => enc.GetString(data);
-                var archive = SharpCompress.Archives.ArchiveFactory.Open(filename, option);
-                foreach (var entry in archive.Entries) {
-                    if (!entry.IsDirectory) {
-                        if (MyClass.checkImageFile(entry.Key) != 0) {
-                            fileList2.Add(filename + "|" + entry.Key);
+                using (var archive = SharpCompress.Archives.ArchiveFactory.Open(filename, option)) {
+                    foreach (var entry in archive.Entries) {
+                        if (!entry.IsDirectory) {
+                            if (MyClass.checkImageFile(entry.Key) != 0) {
+                                fileList2.Add(filename + "|" + entry.Key);
+                            }
                         }
                     }
                 }
-                archive.Dispose();
 
                 if (fileList2.Count > 0) {
                     // Entries are naturally sorted within each archive before being appended.
@@ -158,27 +165,32 @@ namespace Honbaco {
         }
 
         private async void getPdfDataAsync(string filename) {
-            if (can != 0) { return; }
+            try {
+                if (can != 0) { return; }
 
-            StorageFile storageFile = await StorageFile.GetFileFromPathAsync(filename);
-            PdfDocument pdfDoc = await PdfDocument.LoadFromFileAsync(storageFile);
+                StorageFile storageFile = await StorageFile.GetFileFromPathAsync(filename);
+                PdfDocument pdfDoc = await PdfDocument.LoadFromFileAsync(storageFile);
 
 
-            int pageCount = (int)pdfDoc.PageCount;
-            for (int i = 0; i < pageCount; i++) {
-                string i2;
-                // Page numbers are zero-padded to the width of the page count, for example "05" of
-                // 80 pages and "005" of 250 pages, so they sort in order as text.
-                if (pageCount < 100) {
-                    i2 = string.Format("{0:00}", i + 1);
-                } else if (pageCount < 1000) {
-                    i2 = string.Format("{0:000}", i + 1);
-                } else {
-                    i2 = string.Format("{0:0000}", i + 1);
+                int pageCount = (int)pdfDoc.PageCount;
+                for (int i = 0; i < pageCount; i++) {
+                    string i2;
+                    // Page numbers are zero-padded to the width of the page count, for example
+                    // "05" of 80 pages and "005" of 250 pages, so they sort in order as text.
+                    if (pageCount < 100) {
+                        i2 = string.Format("{0:00}", i + 1);
+                    } else if (pageCount < 1000) {
+                        i2 = string.Format("{0:000}", i + 1);
+                    } else {
+                        i2 = string.Format("{0:0000}", i + 1);
+                    }
+                    imgAllList.Add(filename + "|" + i2);
                 }
-                imgAllList.Add(filename + "|" + i2);
+            } catch (Exception e1) {
+                MessageBox.Show("PDFエラー" + e1.Message, "追加", MessageBoxButton.OK, MessageBoxImage.Error);
+            } finally {
+                semaphore.Release(1);
             }
-            semaphore.Release(1);
         }
         /// <summary>
         /// Only requests a stop. The scan checks the flag between items.

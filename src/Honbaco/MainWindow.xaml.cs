@@ -248,7 +248,7 @@ namespace Honbaco
 		// --------------------------
 		// PDF登録選択
 		// --------------------------
-		private void MenuItem_Click12(object sender, RoutedEventArgs e)
+		private async void MenuItem_Click12(object sender, RoutedEventArgs e)
 		{
 			// ファイル選択ダイアログを開く
 			System.Windows.Forms.OpenFileDialog fd = new System.Windows.Forms.OpenFileDialog();
@@ -279,28 +279,28 @@ namespace Honbaco
 				switch (tabNo)
 				{
 					case 0:
-						uc1.pdfLink(0, name);
+						await uc1.pdfLink(0, name);
 						break;
 					case 1:
-						uc2.pdfLink(0, name);
+						await uc2.pdfLink(0, name);
 						break;
 					case 2:
-						uc3.pdfLink(0, name);
+						await uc3.pdfLink(0, name);
 						break;
 					case 3:
-						uc4.pdfLink(0, name);
+						await uc4.pdfLink(0, name);
 						break;
 					case 4:
-						uc5.pdfLink(0, name);
+						await uc5.pdfLink(0, name);
 						break;
 					case 5:
-						uc6.pdfLink(0, name);
+						await uc6.pdfLink(0, name);
 						break;
 					case 6:
-						uc7.pdfLink(0, name);
+						await uc7.pdfLink(0, name);
 						break;
 					case 7:
-						uc8.pdfLink(0, name);
+						await uc8.pdfLink(0, name);
 						break;
 				}
 			}

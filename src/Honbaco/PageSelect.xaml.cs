@@ -134,7 +134,7 @@ namespace Honbaco
             for (int i = 0; i < imgAllList.Count; i++)
             {
                 string p = imgAllList[i];
-                if (p.IndexOf(currentDir) != 0) continue;
+                if (p.IndexOf(currentDir + "\\") != 0) continue;
                 string[] pp = p.Split('\\');
                 // A file directly inside currentDir has no child folder, so it is skipped here.
                 if( pp.Length-1 <= dirC )       continue;
@@ -270,6 +270,9 @@ namespace Honbaco
             {
                 string[] p = imgAllList[i].Split('|');
                 if (p.Length == 1) continue;
+                // Only entries of this archive under the shown level have a sub folder here.
+                if (ba[0] != p[0]) continue;
+                if (zipPath != "" && p[1].IndexOf(zipPath + "/") != 0) continue;
                 string[] pp = p[1].Split('/');
                 if (pp.Length == 1) continue;
                 if( pp.Length <= dirC) continue;

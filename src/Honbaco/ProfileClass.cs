@@ -159,12 +159,12 @@ namespace Honbaco {
             this.WriteString(section, key, str1);
         }
         /// <summary>
-        /// Written in the same "yyyy/MM/dd" format that ReadDate parses.
+        /// Written in the same "yyyy/MM/dd" format that ReadDate parses, always with slashes.
         /// </summary>
         public void WriteDate(string section, string key, DateTime day) {
             string str1;
             try {
-                str1 = day.ToString("yyyy/MM/dd");
+                str1 = day.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
             } catch {
                 str1 = "";
             }

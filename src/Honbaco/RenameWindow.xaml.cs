@@ -40,19 +40,20 @@ namespace Honbaco {
                 }
             }
             // Renames the image list file to match the new title and writes the changed entry back
-            // into the collection. Any failure is swallowed, but DialogResult is still set to
-            // true.
+            // into the collection. On a failure the entry stays as it was and the dialog stays
+            // open.
             try {
                 var data = uc1.dirDataCol[nSel];
-                data.title = t;
                 string oldname1 = data.imageListName;
                 string newname1 = uc1.getImageFileName(t);
                 File.Move(oldname1, newname1);
+                data.title = t;
                 data.imageListName = newname1;
                 uc1.dirDataCol[nSel] = data;
                 this.title = t;
-            }catch {
-
+            }catch (System.Exception e1) {
+                MessageBox.Show("リネームエラー" + e1.Message, "Rename", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
             DialogResult = true;
         }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -37,6 +38,8 @@ namespace Honbaco
         // 全画像リスト取得
         private List<string> imgAllList = new List<string>();
         public int sortType;
+        // Set when title.csv could not be read, so that SaveDataFile does not overwrite it.
+        private bool dataFileError;
 
         public class DirectoryData
         {
@@ -149,9 +152,9 @@ namespace Honbaco
                 if (properties.Length >= 1)
                     int.TryParse(properties[0], out view_mode);
                 if (properties.Length >= 2)
-                    double.TryParse(properties[1], out x);
+                    double.TryParse(properties[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                 if (properties.Length >= 3)
-                    double.TryParse(properties[2], out y);
+                    double.TryParse(properties[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                 if (properties.Length >= 4)
                 {
                     // Fields 4, 5 and 7 are flags: any value other than "0" counts as 1.
@@ -243,9 +246,9 @@ namespace Honbaco
             // the page position and display settings even when the list itself is unchanged.
             data.currentImage = imageWindow.currentImage;
             // This rebuilds the same seven-field format parsed above, for example
-            // "1,1.0,3.0,0,1,0,0". Zoom and interval keep one decimal place.
-            data.property = imageWindow.view_mode.ToString() + "," + imageWindow.Zoom.ToString("F1") + ","
-                + imageWindow.interval.ToString("F1") + "," + imageWindow.loop.ToString() + "," + imageWindow.view_mode2.ToString() + "," + imageWindow.bgColor.ToString()
+            // "1,1.0,3.0,0,1,0,0". Zoom and interval keep one decimal place, always after a dot.
+            data.property = imageWindow.view_mode.ToString() + "," + imageWindow.Zoom.ToString("F1", CultureInfo.InvariantCulture) + ","
+                + imageWindow.interval.ToString("F1", CultureInfo.InvariantCulture) + "," + imageWindow.loop.ToString() + "," + imageWindow.view_mode2.ToString() + "," + imageWindow.bgColor.ToString()
                 + "," + imageWindow.topPageSingle.ToString();
             // 設定の保存
             SaveDataFile(tabNo);
@@ -276,7 +279,7 @@ namespace Honbaco
 
         }
 
-        private void listView1_Drop(object sender, DragEventArgs e)
+        private async void listView1_Drop(object sender, DragEventArgs e)
         {
             string[] dropPath = e.Data.GetData(DataFormats.FileDrop) as string[];
             int max = dropPath.Count();
@@ -293,8 +296,8 @@ namespace Honbaco
                 {
                     if (Path.GetExtension(path).Equals(".pdf", StringComparison.OrdinalIgnoreCase))
                     {
-                        pdfLink(0, path);
-                        return;
+                        await pdfLink(0, path);
+                        continue;
                     }
                     else if (checkAttr(path) == 1)
                     {
@@ -472,24 +475,27 @@ namespace Honbaco
                     var str = encoding2.GetString(data);
                     return str;
                 };
-                var archive = ArchiveFactory.Open(filename, options);
-                foreach (var entry in archive.Entries)
+                using (var archive = ArchiveFactory.Open(filename, options))
                 {
-                    if (entry.IsDirectory == false)
+                    foreach (var entry in archive.Entries)
                     {
-                        if (MyClass.checkImageFile(entry.Key) != 0)
+                        if (entry.IsDirectory == false)
                         {
-                            // イメージファイルとして追加
-                            string name = filename + "|" + entry.Key;
-                            imgAllList.Add(name);
+                            if (MyClass.checkImageFile(entry.Key) != 0)
+                            {
+                                // イメージファイルとして追加
+                                string name = filename + "|" + entry.Key;
+                                imgAllList.Add(name);
+                            }
                         }
                     }
                 }
-                archive.Dispose();
             }
             catch (Exception ex)
             {
                 System.Windows.MessageBox.Show(filename + "\n圧縮ファイルエラー" + ex.Message, "追加", MessageBoxButton.OK, MessageBoxImage.Hand);
+                // A part of the entries read before the error is not kept as the book's list.
+                imgAllList.Clear();
                 return;
             }
 
@@ -507,7 +513,7 @@ namespace Honbaco
             }
             AddRec(1, title, filename);
         }
-        public async void pdfLink(int type, string filename)
+        public async System.Threading.Tasks.Task pdfLink(int type, string filename)
         {
             string title;
             if (type == 0)
@@ -782,9 +788,10 @@ namespace Honbaco
                 }
                 sr.Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                dataFileError = true;
+                System.Windows.MessageBox.Show(fileName + "\n読み込みエラー" + ex.Message + "\nこのタブの変更は保存されません", "image", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
 
             // Books whose folder or container file is gone are flagged with notFound and shown
@@ -838,6 +845,10 @@ namespace Honbaco
                 Directory.CreateDirectory(folder);
             }
             string fileName = folderName + @"\honbaco\" + tab.ToString() + @"\title.csv";
+            if (dataFileError)
+            {
+                return;
+            }
             // false overwrites the file; the whole collection is written each time.
             StreamWriter sw = new StreamWriter(fileName, false, Encoding.UTF8);
             for (int i = 0; i < dirDataCol.Count; i++)
@@ -991,7 +1002,7 @@ namespace Honbaco
             SaveDataFile(tabNo);
         }
 
-        private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+        private async void MenuItem_Click_2(object sender, RoutedEventArgs e)
         {
             // 選択されたリストビューのインデックスを取得
             int nIndex = listView.SelectedIndex;
@@ -1026,9 +1037,12 @@ namespace Honbaco
             else
             {
                 // 画像リストを再作成
+                // Cleared first, so a file that is gone or unreadable leaves no other book's list
+                // to be saved here.
+                imgAllList.Clear();
                 if (Path.GetExtension(data.fullPath).Equals(".pdf", StringComparison.OrdinalIgnoreCase))
                 {
-                    pdfLink(1, data.fullPath);
+                    await pdfLink(1, data.fullPath);
                 }
                 else if (UserControl1.checkAttr(data.fullPath) == 1)
                 {
@@ -1051,6 +1065,7 @@ namespace Honbaco
             }
             // 先頭の位置に戻る
             data.currentImage = imgAllList[0];
+            SaveDataFile(tabNo);
         }
         /// <summary>
         /// リネーム処理
