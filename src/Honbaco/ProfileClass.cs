@@ -30,9 +30,8 @@ namespace Honbaco {
             try {
                 document.Load(filename);
             } catch (System.IO.FileNotFoundException) {
-                XmlComment comment = document.CreateComment("--");
-                XmlElement element1 = document.CreateElement(@"root");
-                document.AppendChild(element1);
+                XmlElement rootElement = document.CreateElement(@"root");
+                document.AppendChild(rootElement);
             }
             catch (Exception e1) {
                 string eStr = e1.ToString();
@@ -76,21 +75,21 @@ namespace Honbaco {
             try {
                 XmlNode topNode = document.SelectSingleNode(@"/root/" + section);
                 if(topNode == null) {
-                    XmlElement element2 = document.CreateElement(section); //CreateElement，<小分类>创建元素节点 
+                    XmlElement sectionElement = document.CreateElement(section); //CreateElement，<小分类>创建元素节点 
                     // DocumentElement is null if no root was created, and the message box then
                     // reports the exception.
-                    document.DocumentElement.AppendChild(element2); //AppendChild 将集合中第child个子节点添加到当前节点的最后一个子节点(子节点予以排列)
+                    document.DocumentElement.AppendChild(sectionElement); //AppendChild 将集合中第child个子节点添加到当前节点的最后一个子节点(子节点予以排列)
                     topNode = document.SelectSingleNode(@"/root/" + section);
                 }
-                XmlElement element1 = topNode[key];
-                if (element1 == null) {
-                    element1 = document.CreateElement(key);
-                    XmlNode node1 = topNode.AppendChild(element1);
-                    XmlText text1 = document.CreateTextNode(data);
-                    node1.AppendChild(text1);
+                XmlElement keyElement = topNode[key];
+                if (keyElement == null) {
+                    keyElement = document.CreateElement(key);
+                    XmlNode keyNode = topNode.AppendChild(keyElement);
+                    XmlText textNode = document.CreateTextNode(data);
+                    keyNode.AppendChild(textNode);
                 }
                 else {
-                    element1.InnerText = data;
+                    keyElement.InnerText = data;
                 }
             }
             catch (Exception e1) {
@@ -122,74 +121,74 @@ namespace Honbaco {
             this.WriteString(section, key, result);
         }
         public void WriteInt(string section, string key, int data) {
-            string str1;
+            string text;
             try {
-                str1 = data.ToString();
+                text = data.ToString();
             } catch {
-                str1 = "";
+                text = "";
             }
-            this.WriteString(section, key, str1);
+            this.WriteString(section, key, text);
         }
         public void WriteIntArray(string section, string key, int[] data) {
-            string str1;
+            string text;
             try {
-                str1 = "";
-                for (int num1 = 0; num1 < data.Length; num1++) {
-                    str1 = str1 + data[num1].ToString();
-                    if (num1 == (data.Length - 1)) {
+                text = "";
+                for (int i = 0; i < data.Length; i++) {
+                    text = text + data[i].ToString();
+                    if (i == (data.Length - 1)) {
                         break;
                     }
-                    str1 = str1 + ",";
+                    text = text + ",";
                 }
             } catch {
-                str1 = "";
+                text = "";
             }
-            this.WriteString(section, key, str1);
+            this.WriteString(section, key, text);
         }
         /// <summary>
         /// Stores one decimal place, so for example 12.345 is saved as "12.3".
         /// </summary>
         public void WriteDouble1(string section, string key, double data) {
-            string str1;
+            string text;
             try {
-                str1 = data.ToString("####0.0");
+                text = data.ToString("####0.0");
             } catch {
-                str1 = "";
+                text = "";
             }
-            this.WriteString(section, key, str1);
+            this.WriteString(section, key, text);
         }
         /// <summary>
         /// Written in the same "yyyy/MM/dd" format that ReadDate parses, always with slashes.
         /// </summary>
         public void WriteDate(string section, string key, DateTime day) {
-            string str1;
+            string text;
             try {
-                str1 = day.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                text = day.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
             } catch {
-                str1 = "";
+                text = "";
             }
-            this.WriteString(section, key, str1);
+            this.WriteString(section, key, text);
         }
         /// <summary>
         /// Null and false are both stored as "0".
         /// </summary>
         public void WriteBool(string section, string key, bool? data) {
-            string str1 = "0";
-            if ((data != null) && (((bool)data) == true)) {
-                str1 = "1";
+            string text = "0";
+            if (data == true) {
+                text = "1";
             }
-            this.WriteString(section, key, str1);
+            this.WriteString(section, key, text);
         }
         /// <summary>
         /// Returns the default when the section or key is missing.
         /// </summary>
-        public string ReadString(string section, string key, string defualtData="") {
+        public string ReadString(string section, string key, string defaultData="") {
             try {
                 if (document.SelectSingleNode(@"/root/" + section) == null) {
-                    return defualtData;
+                    return defaultData;
                 }
                 if (document.SelectSingleNode(@"/root/" + section)[key] == null) {
-                    return defualtData;
+                    return defaultData;
                 }
                 return document.SelectSingleNode(@"/root/" + section)[key].InnerText;
             }catch (Exception e1) {
@@ -199,74 +198,72 @@ namespace Honbaco {
                 }
                 MessageBox.Show(eStr, "Profile4");
             }
-            return defualtData;
+            return defaultData;
         }
         /// <summary>
         /// An empty stored value gives a one-item array holding an empty string, never an empty
         /// array.
         /// </summary>
-        public string[] ReadStringArray(string section, string key, string defualtData = "") {
-            return this.ReadString(section, key, defualtData).Split(',');
+        public string[] ReadStringArray(string section, string key, string defaultData = "") {
+            return this.ReadString(section, key, defaultData).Split(',');
         }
         /// <summary>
         /// Any text that does not parse as an int, including the empty default, gives 0.
         /// </summary>
-        public int ReadInt(string section, string key, string defualtData = "") {
-            int num1;
-            int.TryParse(this.ReadString(section, key, defualtData), out num1);
-            return num1;
+        public int ReadInt(string section, string key, string defaultData = "") {
+            int value;
+            int.TryParse(this.ReadString(section, key, defaultData), out value);
+            return value;
         }
         /// <summary>
         /// Items that do not parse become 0, and an empty value gives { 0 }.
         /// </summary>
-        public int[] ReadIntArray(string section, string key, string defualtData = "") {
-            int num1;
-            int[] numArray1 = null;
-            string[] textArray1 = this.ReadString(section, key, defualtData).Split(',');
+        public int[] ReadIntArray(string section, string key, string defaultData = "") {
+            int value;
+            string[] items = this.ReadString(section, key, defaultData).Split(',');
 
-            numArray1 = new int[textArray1.Length];
-            for (int num2 = 0; num2 < textArray1.Length; num2++) {
-                int.TryParse(textArray1[num2], out num1);
-                numArray1[num2] = num1;
+            int[] values = new int[items.Length];
+            for (int i = 0; i < items.Length; i++) {
+                int.TryParse(items[i], out value);
+                values[i] = value;
             }
-            return numArray1;
+            return values;
         }
         /// <summary>
         /// Parses with the current culture and returns 0 on failure.
         /// </summary>
-        public double ReadDouble1(string section, string key, string defualtData = "0.0") {
-            double num1;
-            if (!double.TryParse(this.ReadString(section, key, defualtData), out num1)) {
+        public double ReadDouble1(string section, string key, string defaultData = "0.0") {
+            double value;
+            if (!double.TryParse(this.ReadString(section, key, defaultData), out value)) {
                 return 0;
             }
-            return num1;
+            return value;
         }
         /// <summary>
-        /// Parses with the invariant "en-US" culture. An empty or unparsable value returns today's
+        /// Parses with the "en-US" culture. An empty or unparsable value returns today's
         /// date, not the default.
         /// </summary>
-        public DateTime ReadDate(string section, string key, string defualtData = "") {
-            DateTime time1;
-            string text1 = this.ReadString(section, key, defualtData);
+        public DateTime ReadDate(string section, string key, string defaultData = "") {
+            DateTime date;
+            string text = this.ReadString(section, key, defaultData);
             try {
-                CultureInfo info1 = new CultureInfo("en-US");
-                time1 = DateTime.ParseExact(text1, "yyyy/MM/dd", info1);
+                CultureInfo culture = new CultureInfo("en-US");
+                date = DateTime.ParseExact(text, "yyyy/MM/dd", culture);
             } catch {
-                time1 = new DateTime();
-                time1 = DateTime.Today;
+                date = DateTime.Today;
             }
-            return time1;
+            return date;
         }
         /// <summary>
         /// Only "1" reads as true. A missing key falls back to the default, and a null default
         /// counts as false.
         /// </summary>
-        public bool ReadBool(string section, string key, bool? defualtData = true) {
-            string text1 = "0";
-            if ((defualtData != null) && (((bool)defualtData) == true)) {
-                text1 = "1";
+        public bool ReadBool(string section, string key, bool? defaultData = true) {
+            string text = "0";
+            if (defaultData == true) {
+                text = "1";
             }
-            if (this.ReadString(section, key, text1) == "1") {
+            if (this.ReadString(section, key, text) == "1") {
                 return true;
             }
             return false;
