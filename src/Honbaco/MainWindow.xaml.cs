@@ -80,49 +80,49 @@ namespace Honbaco
 					// Each control gets the window and sort type before loadData runs, and its
 					// loadData index matches its tab position.
 					default:
-						uc1.mainWindow = (MainWindow)this;
+						uc1.mainWindow = this;
 						uc1.sortType = sortType;
 						uc1.loadData(0);    // データ読込み
 						tab1.Header = SettingFile.ReadString("設定", "tab1", "- 1 -");
 						break;
 					case 1:
-						uc2.mainWindow = (MainWindow)this;
+						uc2.mainWindow = this;
 						uc2.sortType = sortType;
 						uc2.loadData(1);    // データ読込み
 						tab2.Header = SettingFile.ReadString("設定", "tab2", "- 2 -");
 						break;
 					case 2:
-						uc3.mainWindow = (MainWindow)this;
+						uc3.mainWindow = this;
 						uc3.sortType = sortType;
 						uc3.loadData(2);    // データ読込み
 						tab3.Header = SettingFile.ReadString("設定", "tab3", "- 3 -");
 						break;
 					case 3:
-						uc4.mainWindow = (MainWindow)this;
+						uc4.mainWindow = this;
 						uc4.sortType = sortType;
 						uc4.loadData(3);    // データ読込み
 						tab4.Header = SettingFile.ReadString("設定", "tab4", "- 4 -");
 						break;
 					case 4:
-						uc5.mainWindow = (MainWindow)this;
+						uc5.mainWindow = this;
 						uc5.sortType = sortType;
 						uc5.loadData(4);    // データ読込み
 						tab5.Header = SettingFile.ReadString("設定", "tab5", "- 5 -");
 						break;
 					case 5:
-						uc6.mainWindow = (MainWindow)this;
+						uc6.mainWindow = this;
 						uc6.sortType = sortType;
 						uc6.loadData(5);    // データ読込み
 						tab6.Header = SettingFile.ReadString("設定", "tab6", "- 6 -");
 						break;
 					case 6:
-						uc7.mainWindow = (MainWindow)this;
+						uc7.mainWindow = this;
 						uc7.sortType = sortType;
 						uc7.loadData(6);    // データ読込み
 						tab7.Header = SettingFile.ReadString("設定", "tab7", "- 7 -");
 						break;
 					case 7:
-						uc8.mainWindow = (MainWindow)this;
+						uc8.mainWindow = this;
 						uc8.sortType = sortType;
 						uc8.loadData(7);    // データ読込み
 						tab8.Header = SettingFile.ReadString("設定", "tab8", "- 8 -");
@@ -358,14 +358,13 @@ namespace Honbaco
 		private void MenuItem_Click24(object sender, RoutedEventArgs e)
 		{
 			Window_TabName wTabName = new Window_TabName();
-			bool result = false;
 			wTabName.Owner = this;
 			wTabName.mainWindow = this;
 			
 			bool? dialogResult = wTabName.ShowDialog();
 			// A null dialog result counts as false. Headers are reread only when the dialog
 			// returns true, and a missing key falls back to the "- n -" default.
-			if (dialogResult ?? result)
+			if (dialogResult ?? false)
 			{
 				tab1.Header = SettingFile.ReadString("設定", "tab1", "- 1 -");
 				tab2.Header = SettingFile.ReadString("設定", "tab2", "- 2 -");

@@ -25,7 +25,7 @@ namespace Honbaco
             // set value from parent window
             slider1.Value = interval_timer;
             // Any nonzero loop value counts as on.
-            checkBox.IsChecked = (loop == 0) ? false : true ;
+            checkBox.IsChecked = loop != 0;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
