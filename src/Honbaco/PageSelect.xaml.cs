@@ -53,11 +53,11 @@ namespace Honbaco
             }else{
                 if( System.IO.Path.GetExtension(a[0]).Equals(".pdf", StringComparison.OrdinalIgnoreCase) )
                 {
-                    ListDataCreate3(currentImage);                    
+                    ListDataCreatePdf(currentImage);                    
                 }
                 else
                 {
-                    ListDataCreate2(currentImage);
+                    ListDataCreateArchive(currentImage);
                 }
             }
             // If currentImage is not listed, the first row is selected.
@@ -82,17 +82,17 @@ namespace Honbaco
             string[] a = currentDir.Split('|');
             if (a.Length == 1)
             {
-                ListDataCreate1(currentDir);
+                ListDataCreateFolder(currentDir);
             }
             else
             {
                 if( System.IO.Path.GetExtension(a[0]).Equals(".pdf", StringComparison.OrdinalIgnoreCase) )
                 {
-                    ListDataCreate3(currentDir);
+                    ListDataCreatePdf(currentDir);
                 }
                 else
                 {
-                    ListDataCreate2(currentDir);
+                    ListDataCreateArchive(currentDir);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Honbaco
         /// Lists one disk folder in this order: "..", then subfolders, PDFs and archives sorted
         /// together, then plain image files in imgAllList order.
         /// </summary>
-        private void ListDataCreate1(string currentDir)
+        private void ListDataCreateFolder(string currentDir)
         {
             // Only the segments deeper than baseFolder go into the label. For example, with
             // baseFolder "C:\a" and currentDir "C:\a\b\c", the label is "b\c".
@@ -148,8 +148,7 @@ namespace Honbaco
             }
             for (int i = 0; i < imgAllList.Count; i++)
             {
-                string p = "";
-                p = imgAllList[i].Split('|')[0];
+                string p = imgAllList[i].Split('|')[0];
                 if (!currentDir.Equals(MyClass.getParent(p)))       continue;
                 if (!System.IO.Path.GetExtension(p).Equals(".pdf", StringComparison.OrdinalIgnoreCase))  continue;
                 // hs still holds the folder names here, so a PDF whose path equals one of them is
@@ -165,8 +164,7 @@ namespace Honbaco
             hs.Clear();
             for (int i = 0; i < imgAllList.Count; i++)
             {
-                string p = "";
-                p = imgAllList[i].Split('|')[0];
+                string p = imgAllList[i].Split('|')[0];
                 if (!currentDir.Equals(MyClass.getParent(p)) )  continue;
                 if (MyClass.checkCompressFile(p) != 1)           continue;
                 if (!hs.Add(p))  continue;
@@ -229,7 +227,7 @@ namespace Honbaco
         /// Lists one level inside an archive. ba[1] is the inner path of the current entry, and its
         /// parent is the level shown.
         /// </summary>
-        private void ListDataCreate2(string currentDir)
+        private void ListDataCreateArchive(string currentDir)
         {
             string[] ba = currentDir.Split('|');
             int bl = baseFolder.Length;
@@ -323,7 +321,7 @@ namespace Honbaco
         /// Lists the pages of a PDF. A PDF has no inner folders, so every entry of this PDF is
         /// listed, with its inner part used as the name.
         /// </summary>
-        private void ListDataCreate3(string currentDir)
+        private void ListDataCreatePdf(string currentDir)
         {
             string[] ba = currentDir.Split('|');
             int bl = baseFolder.Length;
@@ -360,12 +358,10 @@ namespace Honbaco
                 string[] p = imgAllList[i].Split('|');
                 if (p.Length == 1) continue;
                 if (ba[0] != p[0]) continue;
-                string fn1 = p[1];                
-                
                 ListData l = new ListData();
                 l.attributes = 3;
                 l.fullPath = imgAllList[i];
-                l.name = fn1;
+                l.name = p[1];
                 l.imgSoc = imageIcon;
                 mList.Add(l);
             }
@@ -385,17 +381,17 @@ namespace Honbaco
                 string[] p = l.fullPath.Split('|');
                 if (p.Length == 1)
                 {
-                    // A plain path here is either currentDir from ListDataCreate1 or the archive
+                    // A plain path here is either currentDir from ListDataCreateFolder or the archive
                     // path itself, so its parent is the folder one level up.
                     ListDataCreate(MyClass.getParent(l.fullPath));
                 }else{
                     if (System.IO.Path.GetExtension(p[0]).Equals(".pdf", StringComparison.OrdinalIgnoreCase))
                     {
-                        ListDataCreate3(l.fullPath);
+                        ListDataCreatePdf(l.fullPath);
                     }
                     else
                     {
-                        ListDataCreate2(l.fullPath);
+                        ListDataCreateArchive(l.fullPath);
                     }
                 }               
                 return;
