@@ -20,7 +20,7 @@ namespace Honbaco {
         /// A nonzero value cancels the scan. It is set from the UI thread and read on the worker
         /// thread.
         /// </summary>
-        public int can;
+        public int cancel;
         private Semaphore semaphore;
         public CreateIndex() {
             InitializeComponent();
@@ -28,14 +28,14 @@ namespace Honbaco {
 
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             imgAllList = new List<string>();
-            SampleAsync();
+            ScanAsync();
         }
         /// <summary>
         /// The directory walk runs off the UI thread. With a folder that cannot be read or no images
         /// found, the dialog returns false, and it returns true only when the scan was not
         /// cancelled.
         /// </summary>
-        public async void SampleAsync() {
+        public async void ScanAsync() {
 
             this.textBlock.Text = "実行中";
             try {
@@ -53,13 +53,13 @@ namespace Honbaco {
                 DialogResult = false;
                 return;
             }
-            DialogResult = (can == 0);
+            DialogResult = (cancel == 0);
         }
 
         private void getData(string dir) {
             this.Dispatcher.Invoke(new Action(() => {
-                this.textBlock.Text = @dir;
-            }), new object[] { });
+                this.textBlock.Text = dir;
+            }));
 
             // Subdirectories, archives and PDFs are sorted together in natural order and processed
             // first. Only after that are the plain image files in this folder added.
@@ -81,7 +81,7 @@ namespace Honbaco {
             if (fileList1.Count > 0) {
                 fileList1.Sort(DirCmp.StrCmpLogicalW);
                 for (int i = 0; i < fileList1.Count; i++) {
-                    if (can != 0) { return; }
+                    if (cancel != 0) { return; }
                     if (Path.GetExtension(fileList1[i]).Equals(".pdf", StringComparison.OrdinalIgnoreCase)) {
                         // The thread blocks until getPdfDataAsync releases, so the pages are added
                         // in order. It releases on every path, also on an error or a cancel.
@@ -105,7 +105,7 @@ namespace Honbaco {
             }
             this.Dispatcher.Invoke(new Action(() => {
                 this.progressBar.Maximum = files1.Length;
-            }), new object[] { });
+            }));
             List<string> fileList2 = new List<string>(files1);
             fileList2.Sort(DirCmp.StrCmpLogicalW);
             double i2 = 0;
@@ -114,11 +114,11 @@ namespace Honbaco {
             if (files1.Length < 100) nStep = 1;
 
             foreach (string filename in fileList2) {
-                if (can != 0) { return; }
+                if (cancel != 0) { return; }
                 if(i2 % nStep == 0) {
                     this.Dispatcher.Invoke(new Action(() => {
                        this.progressBar.Value = i2;
-                    }), new object[] { });
+                    }));
                 }
                 i2++;
                 if (MyClass.checkImageFile(filename) != 0) {
@@ -128,7 +128,7 @@ namespace Honbaco {
         }
 
         private void getZipData(string filename) {
-            if (can != 0) {
+            if (cancel != 0) {
                 return;
             }
             List<string> fileList2 = new List<string>();
@@ -166,7 +166,7 @@ namespace Honbaco {
 
         private async void getPdfDataAsync(string filename) {
             try {
-                if (can != 0) { return; }
+                if (cancel != 0) { return; }
 
                 StorageFile storageFile = await StorageFile.GetFileFromPathAsync(filename);
                 PdfDocument pdfDoc = await PdfDocument.LoadFromFileAsync(storageFile);
@@ -196,7 +196,7 @@ namespace Honbaco {
         /// Only requests a stop. The scan checks the flag between items.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e) {
-            can = 1;
+            cancel = 1;
         }
     }
 }
