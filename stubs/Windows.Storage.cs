@@ -1,7 +1,6 @@
-// Stand-in for the Windows Runtime API Windows.Storage (StorageFile, InMemoryRandomAccessStream,
-// and the namespace Windows.Storage.Pickers). The package that gives .NET Framework this API is
-// not served, so this small replacement holds only what the program calls. Its methods finish
-// their work before they return.
+// Stand-in for the Windows Runtime API Windows.Storage (StorageFile and InMemoryRandomAccessStream).
+// The package that gives .NET Framework this API is not served, so this small replacement holds
+// only what the program calls. Its methods finish their work before they return.
 using System.IO;
 using System.Threading.Tasks;
 
@@ -30,7 +29,4 @@ namespace Windows.Storage.Streams {
     /// </summary>
     public sealed class InMemoryRandomAccessStream : MemoryStream {
     }
-}
-
-namespace Windows.Storage.Pickers {
 }

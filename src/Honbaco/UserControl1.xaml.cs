@@ -18,7 +18,6 @@ using SharpCompress.Archives;
 using System.Windows.Automation.Peers;
 using Windows.Data.Pdf;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace Honbaco
 {
@@ -409,8 +408,7 @@ namespace Honbaco
             shInfo.lpszProgressTitle = "Gomi";
             shInfo.hwnd = System.IntPtr.Zero;
             // The return value is SHFileOperation's result; 0 means success.
-            int rs = Win32API.SHFileOperation(ref shInfo);
-            return rs;
+            return Win32API.SHFileOperation(ref shInfo);
         }
         #endregion
 
@@ -466,15 +464,11 @@ namespace Honbaco
             try
             {
                 var options = new SharpCompress.Readers.ReaderOptions();
-                var encoding2 = Encoding.Default;
+                var encoding = Encoding.Default;
                 options.ArchiveEncoding = new SharpCompress.Common.ArchiveEncoding();
                 // Entry names are decoded with the system default code page, so archives with
                 // names in the local code page keep readable keys.
-                options.ArchiveEncoding.CustomDecoder = (data, x, y) =>
-                {
-                    var str = encoding2.GetString(data);
-                    return str;
-                };
+                options.ArchiveEncoding.CustomDecoder = (data, x, y) => encoding.GetString(data);
                 using (var archive = ArchiveFactory.Open(filename, options))
                 {
                     foreach (var entry in archive.Entries)
@@ -621,8 +615,6 @@ namespace Honbaco
         {
             FileStream fs = new FileStream(fn, FileMode.Open, FileAccess.Read);
 
-            int size = (int)fs.Length;
-
             byte[] b = new byte[16];
             fs.Read(b, 0, 16);
             fs.Dispose();
@@ -720,8 +712,6 @@ namespace Honbaco
         }
         private listItem searchListData(string title)
         {
-            listItem res = new listItem();
-
             for (int i = 0; i < listData.Count; i++)
             {
                 if (listData[i].title == title)
