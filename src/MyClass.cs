@@ -100,9 +100,9 @@ public class MyClass {
         return 0;
     }
 
-    private string getTimeFilename1() {
-        string tempDir1 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + @"\honbaco";
-        if (!Directory.Exists(tempDir1)) Directory.CreateDirectory(tempDir1);
+    private string getTimeFilename() {
+        string tempDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + @"\honbaco";
+        if (!Directory.Exists(tempDir)) Directory.CreateDirectory(tempDir);
 
         string BASE64HASHTABLE = "0123456789" + "ABCDEFGHIJKLMNOPQRSTUVWXYZ" + "!#$%&'()" + "+,-.;=@[]^_`{} ~";
         string tempFilename;
@@ -115,7 +115,7 @@ public class MyClass {
             // length. For example, Day 31 and Minute 59 are both in range.
             string base0 = BASE64HASHTABLE[(now.Year - 2020) % 60] + "" + BASE64HASHTABLE[now.Month] + "" + BASE64HASHTABLE[now.Day];
             string base1 = BASE64HASHTABLE[now.Hour] + "" + BASE64HASHTABLE[now.Minute] + "" + BASE64HASHTABLE[now.Second] + "" + BASE64HASHTABLE[now.Millisecond / 20];
-            tempFilename = tempDir1 + "\\" + base0 + base1 + ".txt"; ;
+            tempFilename = tempDir + "\\" + base0 + base1 + ".txt";
         } while (File.Exists(tempFilename));
         return tempFilename;
     }

@@ -33,8 +33,8 @@ namespace Honbaco {
             }
 
             for (int i = 0; i < uc1.dirDataCol.Count; i++) {
-                var data1 = uc1.dirDataCol[i];
-                if (i != nSel && data1.title == t) {
+                var entry = uc1.dirDataCol[i];
+                if (i != nSel && entry.title == t) {
                     MessageBox.Show("登録済みデータです", "Rename", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
@@ -44,11 +44,11 @@ namespace Honbaco {
             // open.
             try {
                 var data = uc1.dirDataCol[nSel];
-                string oldname1 = data.imageListName;
-                string newname1 = uc1.getImageFileName(t);
-                File.Move(oldname1, newname1);
+                string oldName = data.imageListName;
+                string newName = uc1.getImageFileName(t);
+                File.Move(oldName, newName);
                 data.title = t;
-                data.imageListName = newname1;
+                data.imageListName = newName;
                 uc1.dirDataCol[nSel] = data;
                 this.title = t;
             }catch (System.Exception e1) {
